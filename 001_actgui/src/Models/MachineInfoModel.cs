@@ -64,7 +64,7 @@ namespace actgui.Models
         /// Get system BIOS Setting information, and wrapping message by abscs
         /// </summary>
         /// <returns></returns>
-        public async Task<(int ret, bool IsEnrolled, bool IsSetPassword, bool IsMigrationNeeded, UInt32 actVersionFirst, UInt32 actVersionSecond, string settingJsonStr)> GetBiosSettingStatusAsync()
+        public async Task<(int ret, bool isEnrolled, bool isSettedPassword, bool isMigrationNeeded, UInt32 actVersionFirst, UInt32 actVersionSecond, string settingJsonStr)> GetBiosSettingStatusAsync()
         {
             var isEnrolled = false;
             var isSetPassword = false;
@@ -179,7 +179,7 @@ namespace actgui.Models
             }
             return errorString;
         }
-        public async Task<(int ret, bool IsEnabled)> IsBiosPasswordStrengthEnabledAsync()
+        public async Task<(int ret, bool isEnabled)> IsBiosPasswordStrengthEnabledAsync()
         {
             var isEnabled = false;
             var rt = -1;
