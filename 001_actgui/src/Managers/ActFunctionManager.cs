@@ -141,6 +141,8 @@ namespace actgui.Managers
                 {
                     return ret;
                 }
+                // A refused combination leaves this -1, not the success code of the checks above.
+                ret = -1;
                 // Major interface version below 4 (the branch logged as Limited Mode when the mode
                 // is normal) allows no key enroll or revoke and never uses signed credentials.
                 if (actVersionFirst < 4)
@@ -189,13 +191,7 @@ namespace actgui.Managers
                                         _logger.Warn($"Fail! new password is empty");
                                         break;
                                     }
-                                    if (isSetBiosConfiguration)
-                                    {
-                                        ret = SetBIOSSetting(currentPassword, biosSettingJsonFile);
-                                    }
-                                    // ret is still -1 here when no settings file was requested, so
-                                    // this branch stops before the password is changed and returns
-                                    // -1. The Clear branch below behaves the same way.
+                                    ret = isSetBiosConfiguration ? SetBIOSSetting(currentPassword, biosSettingJsonFile) : (int)ErrorCode.ACTSUCCESS;
                                     if (ret != (int)ErrorCode.ACTSUCCESS)
                                     {
                                         break;
@@ -213,10 +209,7 @@ namespace actgui.Managers
                                     break;
                                 case ESettingSigningKeyType.Skip:
                                 default:
-                                    if (isSetBiosConfiguration)
-                                    {
-                                        ret = SetBIOSSetting(currentPassword, biosSettingJsonFile);
-                                    }
+                                    ret = isSetBiosConfiguration ? SetBIOSSetting(currentPassword, biosSettingJsonFile) : (int)ErrorCode.ACTSUCCESS;
                                     if (ret != (int)ErrorCode.ACTSUCCESS)
                                     {
                                         break;
@@ -264,12 +257,9 @@ namespace actgui.Managers
                                         _logger.Warn($"Fail! new password is empty");
                                         break;
                                     }
-                                    if (isSetBiosConfiguration)
-                                    {
-                                        // No password exists yet, so settings are applied without
-                                        // one before the new password is created.
-                                        ret = SetBIOSSetting(null, biosSettingJsonFile);
-                                    }
+                                    // No password exists yet, so settings are applied without
+                                    // one before the new password is created.
+                                    ret = isSetBiosConfiguration ? SetBIOSSetting(null, biosSettingJsonFile) : (int)ErrorCode.ACTSUCCESS;
                                     if (ret == (int)ErrorCode.ACTSUCCESS)
                                     {
                                         ret = CreateBiosPassword(newPassword);
@@ -320,24 +310,15 @@ namespace actgui.Managers
                                             _logger.Warn($"Fail! privateKeyFile is empty");
                                             break;
                                         }
-                                        if (isSetBiosConfiguration)
-                                        {
-                                            ret = SetBIOSSettingWithCredential(privateKeyFile, privateKeyPW, biosSettingJsonFile);
-                                        }
+                                        ret = isSetBiosConfiguration ? SetBIOSSettingWithCredential(privateKeyFile, privateKeyPW, biosSettingJsonFile) : (int)ErrorCode.ACTSUCCESS;
                                         if (ret == (int)ErrorCode.ACTSUCCESS)
                                         {
-                                            // ret is still -1 here when no settings file was
-                                            // requested, so the password change with signature is
-                                            // skipped.
                                             ret = RenewAdminPasswordWithSignature(currentPassword, newPassword, privateKeyFile, privateKeyPW);
                                         }
                                     }
                                     else
                                     {
-                                        if (isSetBiosConfiguration)
-                                        {
-                                            ret = SetBIOSSetting(currentPassword, biosSettingJsonFile);
-                                        }
+                                        ret = isSetBiosConfiguration ? SetBIOSSetting(currentPassword, biosSettingJsonFile) : (int)ErrorCode.ACTSUCCESS;
                                         if (ret == (int)ErrorCode.ACTSUCCESS)
                                         {
                                             ret = RenewAdminPassword(currentPassword, newPassword);
@@ -389,10 +370,7 @@ namespace actgui.Managers
                                     }
                                     else
                                     {
-                                        if (isSetBiosConfiguration)
-                                        {
-                                            ret = SetBIOSSetting(currentPassword, biosSettingJsonFile);
-                                        }
+                                        ret = isSetBiosConfiguration ? SetBIOSSetting(currentPassword, biosSettingJsonFile) : (int)ErrorCode.ACTSUCCESS;
 
                                         if (ret == (int)ErrorCode.ACTSUCCESS)
                                         {

@@ -43,9 +43,6 @@ namespace actgui.Models
 
         public void NavigateTo(Uri navigateTargetUri, CultureInfo cultureInfo)
         {
-            // CurrentPage is set here and again in the overload, so PageChange fires twice for
-            // each call.
-            CurrentPage = PageUriToPageType(navigateTargetUri);
             this.NavigateTo(navigateTargetUri, cultureInfo, null);
         }
 

@@ -87,7 +87,7 @@ namespace actgui.UI.Controls
                 targetControl.ProgressBar61to80.BrushColor = new SolidColorBrush(Color.FromArgb(255, 191, 159, 0));
                 targetControl.ProgressBar81to99.BrushColor = new SolidColorBrush(Color.FromArgb(255, 179, 179, 179));
                 targetControl.ProgressBar100.BrushColor = new SolidColorBrush(Color.FromArgb(255, 179, 179, 179));
-                targetControl.HintTextBlock.Text = "Medium Passward";
+                targetControl.HintTextBlock.Text = "Medium Password";
                 targetControl.HintTextBlock.Foreground = new SolidColorBrush(Color.FromArgb(255, 191, 159, 0));
             }
             else if (newValue >= 0.8)
@@ -99,7 +99,7 @@ namespace actgui.UI.Controls
                 targetControl.ProgressBar61to80.BrushColor = new SolidColorBrush(Color.FromArgb(255, 26, 130, 28));
                 targetControl.ProgressBar81to99.BrushColor = new SolidColorBrush(Color.FromArgb(255, 26, 130, 28));
                 targetControl.ProgressBar100.BrushColor = new SolidColorBrush(Color.FromArgb(255, 26, 130, 28));
-                targetControl.HintTextBlock.Text = "Strong Passward";
+                targetControl.HintTextBlock.Text = "Strong Password";
                 targetControl.HintTextBlock.Foreground = new SolidColorBrush(Color.FromArgb(255, 26, 130, 28));
             }
         }
