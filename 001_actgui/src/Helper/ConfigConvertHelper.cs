@@ -20,8 +20,8 @@ namespace actgui.Helper {
         private static readonly ILogger _logger = LogManager.GetCurrentClassLogger();
 
         /// <summary>
-        /// Filled only by the ACT reader and cleared at the start of each file import, so it
-        /// reflects the last ACT import.
+        /// Filled only by the ACT reader and cleared at the start of each import, so it reflects
+        /// the last ACT import.
         /// </summary>
         public static Dictionary<string, int> CategoryOrderingDictionary { get; set; } = new();
 
@@ -52,6 +52,7 @@ namespace actgui.Helper {
         public static List<SettingViewModel> ImportJson(params string[] jsonStringArr) {
             // The first string alone decides the format; the remaining strings are used only by
             // the WCTS reader.
+            CategoryOrderingDictionary.Clear();
             var jsonString = jsonStringArr[0];
             if (string.IsNullOrEmpty(jsonString)) return [];
             try {
@@ -96,13 +97,13 @@ namespace actgui.Helper {
                 }
 
                 matchQuestion["@selected"] = true;
-                // Null leaves the existing parameters untouched; Add throws if the question
-                // already carries "@param".
+                // Null leaves the existing parameters untouched; a new policy replaces an old
+                // "@param".
                 if (isExportMandatory != null) {
                     if ((bool)isExportMandatory)
-                        ((JObject)matchQuestion).Add("@param", new JObject { { "policy", "full" } });
+                        matchQuestion["@param"] = new JObject { { "policy", "full" } };
                     else
-                        ((JObject)matchQuestion).Add("@param", new JObject { { "policy", "partial" } });
+                        matchQuestion["@param"] = new JObject { { "policy", "partial" } };
                 }
 
                 // Type names are compared without underscores and ignoring case, so
