@@ -29,5 +29,36 @@ namespace actgui.Kernel.Parameter
 
         public static List<string> InputPathList { get; set; } = new List<string>();
 
+        /// <summary>
+        /// Reads -s, --folderpath DIR, --input FILE (repeatable; the first is InputPath) and
+        /// --output FILE. Unknown words are ignored.
+        /// </summary>
+        public static void Parse(string[] args)
+        {
+            for (var i = 0; i < args.Length; i++)
+            {
+                var value = i + 1 < args.Length ? args[i + 1] : null;
+                switch (args[i].ToLowerInvariant())
+                {
+                    case "-s":
+                        IsSCCM = true;
+                        continue;
+                    case "--folderpath":
+                        FolderPath = value;
+                        break;
+                    case "--input":
+                        InputPathList.Add(value);
+                        InputPath ??= value;
+                        break;
+                    case "--output":
+                        OutputPath = value;
+                        break;
+                    default:
+                        continue;
+                }
+                i++;
+            }
+        }
+
     }
 }
