@@ -50,9 +50,9 @@ namespace actgui.Helper {
         }
 
         public static List<SettingViewModel> ImportJson(params string[] jsonStringArr) {
+            CategoryOrderingDictionary.Clear();
             // The first string alone decides the format; the remaining strings are used only by
             // the WCTS reader.
-            CategoryOrderingDictionary.Clear();
             var jsonString = jsonStringArr[0];
             if (string.IsNullOrEmpty(jsonString)) return [];
             try {
