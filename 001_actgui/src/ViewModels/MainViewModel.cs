@@ -341,7 +341,7 @@ namespace actgui.ViewModels
                 }
             }
 
-            var isSetConfiguration = selected.Any(x => x.OptionType != OptionType.BiosAdminPassword && x.OptionType != OptionType.Certificate);
+            var isSetConfiguration = this.HasSelectedConfiguration();
             var configFile = Path.Combine(AppParameter.AppDataFolder, "config.json");
             if (isSetConfiguration)
             {
@@ -505,8 +505,7 @@ namespace actgui.ViewModels
                 exportParams.SigningPrivateKeyFilePassword = keyPassword;
             }
 
-            exportParams.ModifyBiosConfiguration = this.Settings.Any(x => x.IsSelected
-                && x.OptionType != OptionType.BiosAdminPassword && x.OptionType != OptionType.Certificate);
+            exportParams.ModifyBiosConfiguration = this.HasSelectedConfiguration();
             var json = this._actJson != null ? this.ExportActJson(true, null) : "{}";
             if (BriveriaScriptParser.CreateExportZip(json, zipPath, exportParams))
             {
@@ -532,6 +531,15 @@ namespace actgui.ViewModels
         private static int GetCategoryOrdering(Category category)
         {
             return ConfigConvertHelper.CategoryOrderingDictionary.TryGetValue(category.GetDescriptionText(), out var ordering) ? ordering : int.MaxValue;
+        }
+
+        /// <summary>
+        /// Whether a selected row goes into the configuration file; the password and key rows don't.
+        /// </summary>
+        private bool HasSelectedConfiguration()
+        {
+            return this.Settings.Any(x => x.IsSelected
+                && x.OptionType != OptionType.BiosAdminPassword && x.OptionType != OptionType.Certificate);
         }
 
         private void SetSettings(IEnumerable<SettingViewModel> settings)
