@@ -18,7 +18,7 @@ namespace abscs
             NotEnrolled = 8, BadSignature = 9, FileNotFound = 10, InvalidKey = 11,
             InvalidSettings = 12, NoSettings = 13, WriteFailed = 14;
         private const int EnrollMode = 3, NormalMode = 0;
-        private const string SignedPrefix = "{\"signature\":\"", ConfigSeparator = "\",\"config\":";
+        private const string SignedPrefix = "{\"signature\":\"", PasswordPrefix = "{\"password\":\"", ConfigSeparator = "\",\"config\":";
 
         private static readonly Dictionary<int, string> _errors = new Dictionary<int, string>
         {
@@ -208,21 +208,25 @@ namespace abscs
         {
             if (!_initialized) return NotInitialized;
             if (!File.Exists(configFile ?? "")) return FileNotFound;
-            string text = File.ReadAllText(configFile);
+            string text = File.ReadAllText(configFile), passwordDigest = null;
+            // act.exe --encrypt_password wraps the file: its password digest stands for the password argument.
+            if (text.StartsWith(PasswordPrefix, StringComparison.Ordinal))
+            {
+                if (!Unwrap(ref text, PasswordPrefix, out string passwords)) return InvalidSettings;
+                passwordDigest = passwords.Split('"')[0];
+            }
             if (text.StartsWith(SignedPrefix, StringComparison.Ordinal))
             {
-                int sep = text.IndexOf(ConfigSeparator, SignedPrefix.Length, StringComparison.Ordinal);
-                int end = text.LastIndexOf('}');
-                if (sep < 0 || end < sep + ConfigSeparator.Length) return InvalidSettings;
-                string signature = text.Substring(SignedPrefix.Length, sep - SignedPrefix.Length);
-                text = text.Substring(sep + ConfigSeparator.Length, end - sep - ConfigSeparator.Length);
+                if (!Unwrap(ref text, SignedPrefix, out string signature)) return InvalidSettings;
                 if (Mode != EnrollMode) return NotEnrolled;
                 if (!Verify(Encoding.UTF8.GetBytes(text), signature)) return BadSignature;
             }
             else
             {
                 if (Mode == EnrollMode) return SignatureNeeded;
-                if (AdminPassword.Length > 0 && !Same(password, AdminPassword)) return WrongPassword;
+                if (AdminPassword.Length > 0 && !(passwordDigest == null ? Same(password, AdminPassword)
+                    : string.Equals(passwordDigest, Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes(AdminPassword))), StringComparison.OrdinalIgnoreCase)))
+                    return WrongPassword;
             }
 
             JObject config;
@@ -314,6 +318,18 @@ namespace abscs
             password.CopyTo(0, buffer, 0, Math.Min(password.Length, buffer.Length));
             byte[] hash = SHA256.HashData(Encoding.Unicode.GetBytes(buffer));
             return BitConverter.ToString(hash).Replace("-", "");
+        }
+
+        /// <summary>Splits {"<prefix>...","config":<text>} into the part before the config and the config's exact text.</summary>
+        private static bool Unwrap(ref string text, string prefix, out string head)
+        {
+            int sep = text.IndexOf(ConfigSeparator, prefix.Length, StringComparison.Ordinal);
+            int end = text.LastIndexOf('}');
+            head = null;
+            if (sep < 0 || end < sep + ConfigSeparator.Length) return false;
+            head = text.Substring(prefix.Length, sep - prefix.Length);
+            text = text.Substring(sep + ConfigSeparator.Length, end - sep - ConfigSeparator.Length);
+            return true;
         }
 
         private bool Verify(byte[] data, string signature)
