@@ -499,7 +499,8 @@ namespace actgui.ViewModels
                 exportParams.EnrollPublicKeyFilePath = string.IsNullOrEmpty(keyFile) ? null : CreatePublicKey(keyFile, keyPassword);
             }
 
-            if (target.Option == 1)
+            // install.ps1 enrolls an added key before it applies the settings, so they are signed with that key.
+            if (target.Option == 1 || exportParams.SigningKeyType == ESettingSigningKeyType.Add)
             {
                 exportParams.SigningPrivateKeyFilePath = keyFile;
                 exportParams.SigningPrivateKeyFilePassword = keyPassword;
