@@ -136,8 +136,8 @@ namespace actgui.Helper
 
 
                     // The base64 password is produced only when a password action is chosen and
-                    // the enroll key file exists.
-                    if (!string.IsNullOrEmpty(exportParams.EnrollPublicKeyFilePath) && File.Exists(exportParams.EnrollPublicKeyFilePath))
+                    // the signing private key file exists.
+                    if (!string.IsNullOrEmpty(exportParams.SigningPrivateKeyFilePath) && File.Exists(exportParams.SigningPrivateKeyFilePath))
                     {
                         enrolledString = @"$" + _variable_enrolled + @" = " + _trueValue;
                         try
@@ -148,7 +148,7 @@ namespace actgui.Helper
                             var scriptFileName = hasPassword? @"calculate_base_pkeypwd.ps1": @"calculate_base64.ps1";
                             // The key is copied beside the scripts because the helper scripts take
                             // a file name relative to ScriptFolderPath.
-                            File.Copy(exportParams.EnrollPublicKeyFilePath, Path.Combine(AppParameter.ScriptFolderPath, publicKeyFileName), true);
+                            File.Copy(exportParams.SigningPrivateKeyFilePath, Path.Combine(AppParameter.ScriptFolderPath, publicKeyFileName), true);
 
                             string resultBase64;
                             // With a key password the pkeypwd script is used; otherwise the plain
