@@ -3,10 +3,12 @@ using System.IO.Compression;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Threading.Tasks;
+using abscs;
 using actgui.Helper;
 using actgui.Kernel.Enumeration;
 using actgui.Kernel.Parameter;
 using actgui.Models;
+using actgui.ViewModels;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -14,6 +16,8 @@ namespace actgui.Tests
 {
     public class ExportTests
     {
+        private const string AdminPassword = "Admin#123";
+
         [Fact]
         public async Task EachExportFormatIsWrittenAndReadBack()
         {
@@ -70,36 +74,66 @@ namespace actgui.Tests
         }
 
         [Fact]
-        public void PackageForAPasswordChangeWithASignedConfiguration()
+        public async Task PackageThatAddsAKeyCarriesAConfigurationSignedWithIt()
+        {
+            using var firmware = new Firmware(state => state["adminPassword"] = AdminPassword);
+            using var rsa = RSA.Create(2048);
+            var dialogs = new Dialogs().Answer(MessengerDialogService.ShowTargetCertificateStatusDialogToken, true, option: 0);
+            var viewModel = await ChangeWakeOnLanAsync(dialogs);
+            var certificate = viewModel.Settings.First(x => x.OptionType == OptionType.Certificate);
+            certificate.KeyFilePath = TestFiles.Write(TestFiles.NewFolder(), "key.pem", rsa.ExportRSAPrivateKeyPem());
+            certificate.IsSelected = true;
+
+            var package = ExportPackage(viewModel);
+
+            Assert.Contains("$enrollOption = 0", File.ReadAllText(Path.Combine(package, "install.ps1")));
+            var abs = new ABSCSWrapper();
+            Assert.Equal(0, abs.AbsInitialize());
+            Assert.Equal(0, abs.EnrollDevice(AdminPassword, Path.Combine(package, "public_key.pem")));
+            Assert.Equal(0, abs.SetBiosSetting(1, null, AdminPassword, Path.Combine(package, "config.json")));
+            Assert.Equal(0, abs.AbsFinalize());
+            Assert.Equal("Disable", firmware.Current("Wake on LAN"));
+        }
+
+        [Fact]
+        public async Task PackageThatSetsANewPasswordCarriesAConfigurationTheTargetApplies()
+        {
+            using var firmware = new Firmware();
+            var dialogs = new Dialogs().Answer(MessengerDialogService.ShowPasswordSetDialogToken, true, option: 0)
+                .Answer(MessengerDialogService.ShowTargetCertificateStatusDialogToken, true, option: 0);
+            var viewModel = await ChangeWakeOnLanAsync(dialogs);
+            var password = viewModel.Settings.First(x => x.OptionType == OptionType.BiosAdminPassword);
+            password.NewPassword = AdminPassword;
+            password.IsSelected = true;
+
+            var package = ExportPackage(viewModel);
+
+            Assert.Contains("$passwordOption = 0", File.ReadAllText(Path.Combine(package, "install.ps1")));
+            var abs = new ABSCSWrapper();
+            Assert.Equal(0, abs.AbsInitialize());
+            Assert.Equal(0, abs.SetBiosSetting(1, null, "", Path.Combine(package, "config.json")));
+            Assert.Equal(0, abs.AbsFinalize());
+            Assert.Equal("Disable", firmware.Current("Wake on LAN"));
+        }
+
+        private static async Task<MainViewModel> ChangeWakeOnLanAsync(Dialogs dialogs)
+        {
+            var viewModel = dialogs.CreateViewModel();
+            await viewModel.InitializeAsync();
+            var wake = viewModel.Settings.First(x => x.Name == "Wake on LAN");
+            wake.SelectedOption = "Disabled";
+            wake.IsSelected = true;
+            return viewModel;
+        }
+
+        /// <summary>Exports the package and unzips it, as the target PC receives it.</summary>
+        private static string ExportPackage(MainViewModel viewModel)
         {
             var folder = TestFiles.NewFolder();
-            using var rsa = RSA.Create(2048);
-            var keyFile = TestFiles.Write(folder, "key.pem", rsa.ExportRSAPrivateKeyPem());
             var zipPath = Path.Combine(folder, "package.zip");
-            var exportParams = new ExportParams
-            {
-                ModifyBiosAdminPassword = true,
-                ModifyBiosConfiguration = true,
-                PasswordType = ESettingPasswordType.Change,
-                BiosCurrentPassword = "Old#Pass1",
-                BiosNewPassword = "New#Pass2",
-                SigningPrivateKeyFilePath = keyFile,
-            };
-
-            Assert.True(BriveriaScriptParser.CreateExportZip(@"{""DMI"":{},""root"":{""page"":[]}}", zipPath, exportParams));
-
-            using var zip = ZipFile.OpenRead(zipPath);
-            Assert.Subset(zip.Entries.Select(x => x.Name).ToHashSet(),
-                new[] { "config.json", "act.exe", "abs.dll", "install.bat", "README.md", "install.ps1", "install_3x.ps1" }.ToHashSet());
-            var install = new StreamReader(zip.GetEntry("install.ps1").Open()).ReadToEnd();
-            Assert.Contains("$ModifyBiosAdminPassword = $True", install);
-            Assert.Contains("$ModifyBiosEnrollKey = $False", install);
-            Assert.Contains("$ModifyBiosConfiguration = $True", install);
-            Assert.Contains("$passwordOption = 1", install);
-            Assert.Contains("$enrollOption = 0", install);
-            var config = JObject.Parse(new StreamReader(zip.GetEntry("config.json").Open()).ReadToEnd());
-            Assert.NotEmpty((string)config["renewpassword"]);
-            Assert.NotEmpty((string)config["config"]["signature"]);
+            viewModel.ExportPackage(zipPath);
+            ZipFile.ExtractToDirectory(zipPath, Path.Combine(folder, "package"));
+            return Path.Combine(folder, "package");
         }
     }
 }
