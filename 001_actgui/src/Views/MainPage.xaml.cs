@@ -72,6 +72,14 @@ public partial class MainPage
         }
     }
 
+    /// <summary>
+    /// A row's box is built anew on scrolling, filtering and navigation: it shows what the row holds.
+    /// </summary>
+    private void NewPasswordInput_Loaded(object sender, RoutedEventArgs e)
+    {
+        ((PasswordInputControl)sender).Password = GetSetting(sender).NewPassword;
+    }
+
     private void NewPasswordInput_PasswordChanged(object sender, System.EventArgs e)
     {
         GetSetting(sender).NewPassword = ((PasswordInputControl)sender).Password;
