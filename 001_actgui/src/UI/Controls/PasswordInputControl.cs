@@ -14,6 +14,8 @@ namespace actgui.UI.Controls
         public PasswordInputControl()
         {
             Content = _passwordBox;
+            // A UserControl is not focusable by default; the dialogs focus this control, which hands the focus on.
+            Focusable = true;
             _passwordBox.PasswordChanged += (sender, e) => PasswordChanged?.Invoke(this, EventArgs.Empty);
             GotFocus += (sender, e) => _passwordBox.Focus();
         }
