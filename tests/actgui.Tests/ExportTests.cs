@@ -23,11 +23,7 @@ namespace actgui.Tests
         {
             using var firmware = new Firmware();
             var dialogs = new Dialogs().Answer(MessengerDialogService.ShowExportOptionsDialogToken, true);
-            var viewModel = dialogs.CreateViewModel();
-            await viewModel.InitializeAsync();
-            var wake = viewModel.Settings.First(x => x.Name == "Wake on LAN");
-            wake.SelectedOption = "Disabled";
-            wake.IsSelected = true;
+            var viewModel = await ChangeWakeOnLanAsync(dialogs);
             var folder = TestFiles.NewFolder();
             var im = Path.Combine(folder, "im.json");
             var extended = Path.Combine(folder, "extended.json");
