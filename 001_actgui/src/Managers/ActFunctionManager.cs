@@ -66,8 +66,7 @@ namespace actgui.Managers
                 {
                     return ret;
                 }
-                // A thrown exception is logged and swallowed, and the method then returns whatever
-                // code the last completed step left in ret.
+                // A thrown exception is logged and the method then returns -1.
                 ret = GetBiosSettingJson(ref settingJsonStr);
                 if (ret != (int)ErrorCode.ACTSUCCESS)
                 {
@@ -77,6 +76,7 @@ namespace actgui.Managers
             catch (Exception ex)
             {
                 _logger.Error("TryGetBiosSettingStatus exception: {0}", ex.Message);
+                ret = -1;
             }
             finally
             {
@@ -450,9 +450,10 @@ namespace actgui.Managers
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                _logger.Error("UpdateAllSetting exception: {0}", ex.Message);
+                ret = -1;
             }
             finally
             {
@@ -493,6 +494,7 @@ namespace actgui.Managers
             catch (Exception ex)
             {
                 _logger.Warn("ResetBiosDefault exception:{0}", ex.Message);
+                ret = -1;
             }
             finally
             {
@@ -526,6 +528,7 @@ namespace actgui.Managers
             catch (Exception ex)
             {
                 _logger.Warn("MigrationAct exception:{0}", ex.Message);
+                ret = -1;
             }
             finally
             {
