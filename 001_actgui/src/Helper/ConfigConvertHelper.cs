@@ -291,7 +291,8 @@ namespace actgui.Helper {
                         }
                     }
                 }
-                catch (Exception) {
+                catch (Exception ex) {
+                    _logger.Error("Read edited file failed: " + ex);
                 }
             }
 

@@ -51,5 +51,10 @@ namespace actgui.ViewModels
                 return base.Equals(obj);
             }
         }
+
+        public override int GetHashCode()
+        {
+            return this.Number.GetHashCode();
+        }
     }
 }

@@ -71,7 +71,7 @@ public partial class SettingsPage
         {
             if (File.Exists(this._licenseFile))
             {
-                var myProc = new Process
+                using var myProc = new Process
                 {
                     StartInfo = new ProcessStartInfo(this._licenseFile)
                     {
