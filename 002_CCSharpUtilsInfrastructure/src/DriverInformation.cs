@@ -35,12 +35,17 @@ namespace CCSharpUtils.Infrastructure
 
         /// <summary>
         /// Equality ignores PublishName, so two entries with the same name and version are
-        /// duplicates even if their publish names differ. GetHashCode is not overridden to match.
+        /// duplicates even if their publish names differ. GetHashCode follows the same two values.
         /// </summary>
         public override bool Equals(object obj)
         {
             var other = obj as DriverInformation;
             return other != null && this.DriverName == other.DriverName && this.Version == other.Version;
+        }
+
+        public override int GetHashCode()
+        {
+            return (this.DriverName, this.Version).GetHashCode();
         }
 
         public int CompareTo(DriverInformation other)

@@ -41,8 +41,7 @@ namespace CCSharpUtils.Infrastructure
 
             // get all devices with interface type.
             var deviceList = new ManagementClass("Win32_Diskdrive");
-            // A failure on one disk is swallowed silently here, and the remaining disks are still
-            // listed.
+            // A failure on one disk is logged here, and the remaining disks are still listed.
             foreach (ManagementObject disk in deviceList.GetInstances())
             {
                 try
@@ -71,8 +70,9 @@ namespace CCSharpUtils.Infrastructure
                         }
                     }
                 }
-                catch (Exception)
+                catch (Exception e)
                 {
+                    _logger.Error("Get UsbData Error: " + e);
                 }
             }
 

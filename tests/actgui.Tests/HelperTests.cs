@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using CCSharpUtils.Infrastructure;
 using Xunit;
@@ -12,6 +13,7 @@ namespace actgui.Tests
             var older = new DriverInformation("Audio", "9.5", "oem1.inf");
 
             Assert.Equal(new DriverInformation("Audio", "9.5", "oem2.inf"), older);
+            Assert.Single(new HashSet<DriverInformation> { older, new DriverInformation("Audio", "9.5", "oem2.inf") });
             Assert.True(new DriverInformation("Audio", "10.0").CompareTo(older) > 0);
             Assert.True(new DriverInformation("Bluetooth", "1.0").CompareTo(older) > 0);
         }
