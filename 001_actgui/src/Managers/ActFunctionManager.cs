@@ -567,6 +567,7 @@ namespace actgui.Managers
             catch (Exception ex)
             {
                 _logger.Warn("GetActErrorString exception:{0}", ex.Message);
+                ret = -1;
             }
             finally
             {
@@ -596,6 +597,7 @@ namespace actgui.Managers
             catch (Exception ex)
             {
                 _logger.Warn("IsBiosPasswordStrengthEnabled exception:{0}", ex.Message);
+                ret = -1;
             }
             finally
             {
